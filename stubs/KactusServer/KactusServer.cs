@@ -19,10 +19,11 @@ namespace KactusServer
 
         public static ServiceHost Open(int port)
         {
+            string address = "net.tcp://localhost:" + port + "/IKNmPrisarelWCF";
             ServiceHost host = new ServiceHost(typeof(KactusService));
-            host.AddServiceEndpoint(typeof(IKNmPrisarelWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmPrisarelWCF");
+            host.AddServiceEndpoint(typeof(IKNmPrisarelWCF), new NetTcpBinding(SecurityMode.None), address);
             host.Open();
-            Console.WriteLine("KactusServer listening on net.tcp://localhost:" + port + "/IKNmPrisarelWCF");
+            Console.WriteLine("KactusServer listening on " + address);
             return host;
         }
 
@@ -156,9 +157,15 @@ namespace KactusServer
         {
             Call("EjecutarSQL", (object)pDataIN);
             string sql = pDataIN.Length > 0 ? pDataIN[0] as string : null;
-            pDataOUT = string.IsNullOrEmpty(sql) ? new object[0] : new object[] { company, sql };
-            pStError = string.IsNullOrEmpty(sql) ? "Texto SQL vacio" : "";
-            return string.IsNullOrEmpty(sql) ? 1 : 0;
+            if (string.IsNullOrEmpty(sql))
+            {
+                pDataOUT = new object[0];
+                pStError = "Texto SQL vacio";
+                return 1;
+            }
+            pDataOUT = new object[] { company, sql };
+            pStError = "";
+            return 0;
         }
     }
 }

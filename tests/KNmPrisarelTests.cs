@@ -179,6 +179,12 @@ public class KNmPrisarelTests : IDisposable
         LoggedIn();
         Reopen();
         Assert.Throws<COMException>(() => server.Generic(DBNull.Value, out dataOut));
+        host.Close();
+        TcpListener closing = new TcpListener(IPAddress.Loopback, port);
+        closing.Start();
+        closing.BeginAcceptTcpClient(result => closing.EndAcceptTcpClient(result).Close(), null);
+        Assert.Throws<COMException>(() => server.AS_GetProviderNames());
+        closing.Stop();
         server.Dispose();
     }
 }

@@ -13,7 +13,7 @@ namespace KNmPrisarelBD
     {
 
         //metodos y funciones .....
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
 
         //Nuestros metodos.......
 
@@ -44,9 +44,9 @@ namespace KNmPrisarelBD
 
         private string g_Txterror;
 
-        private string g_valueA;
+        private string g_host;
 
-        private string g_valueB;
+        private string g_port;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -301,7 +301,7 @@ namespace KNmPrisarelBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -312,13 +312,13 @@ namespace KNmPrisarelBD
         /// <summary>
         /// Configura el canal de comunicacion con el servidor
         /// </summary>
-        /// <param name="valueA"></param>
-        /// <param name="valueB"></param>
-        public void Set_Appserver(String valueA, String valueB)
+        /// <param name="host"></param>
+        /// <param name="port"></param>
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKNmPrisarelWCF>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new ServiceWrapper<IKNmPrisarelWCF>(host, port).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

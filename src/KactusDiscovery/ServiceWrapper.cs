@@ -10,16 +10,16 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Canal WCF de contrato T hacia el servidor de aplicaciones Kactus (valueA: host, valueB: puerto).
+    /// Canal WCF de contrato T hacia el servidor de aplicaciones Kactus (host y puerto).
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             Channel = (T)new ChannelProxy(new ChannelFactory<T>(binding, address).CreateChannel()).GetTransparentProxy();
         }
 

@@ -333,9 +333,8 @@ namespace KNmPrisarelBD
 
                 g_data_in = p_data_in;
 
-                Object[] entrada = (object[])p_data_in;
                 Object[] pDataOUT;
-                int retorno = com.ProgramLogin(entrada, out pDataOUT, out p_txtError);
+                int retorno = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
 
                 return retorno;
@@ -379,9 +378,8 @@ namespace KNmPrisarelBD
 
             try
             {
-                Object[] pDataIN1 = entrada;
                 Object[] pDataOUT1;
-                int retorno = com.Generic(pDataIN1, out pDataOUT1);
+                int retorno = com.Generic(entrada, out pDataOUT1);
                 pDataOUT = pDataOUT1;
                 return retorno;
             }
@@ -405,11 +403,9 @@ namespace KNmPrisarelBD
 
         public DateTime BuscarFechaServidor()
         {
-            DateTime retorno;
             try
             {
-                retorno = com.BuscarFechaServidor();
-                return retorno;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -457,9 +453,8 @@ namespace KNmPrisarelBD
         {
             try
             {
-                Object[] pArrPrograma1 = (System.Object[])pArrPrograma;
                 Object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
                 pDataOUT = pDataOUT1;
             }
             catch (FaultException ex)
@@ -484,9 +479,7 @@ namespace KNmPrisarelBD
         {
             try
             {
-                object[] pDataIN1 = (System.Object[])pDataIN;
-                int retorno = com.GenerarRMT(pDataIN1);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
 
             }
             catch (FaultException ex)
@@ -511,8 +504,7 @@ namespace KNmPrisarelBD
         {
             try
             {
-                object[] pDataIN1 = (System.Object[])pDataIN;
-                com.AsignaEmpresa(pDataIN1);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -537,9 +529,8 @@ namespace KNmPrisarelBD
 
             try
             {
-                Object[] pDataIN1 = (System.Object[])pDataIN;
                 Object[] pDataOUT1;
-                int retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+                int retorno = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return retorno;
             }
@@ -550,18 +541,16 @@ namespace KNmPrisarelBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object[] pDataIN1 = (System.Object[])pDataIN;
                 object[] pDataOUT1;
-                int retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+                int retorno = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return retorno;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] pDataIN1 = (System.Object[])pDataIN;
                 object[] pDataOUT1;
-                int retorno = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
+                int retorno = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return retorno;
             }

@@ -29,7 +29,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job1_LogsInOrReturnsTheServersError()
+    public void LogsInOrReturnsTheServersError()
     {
         object dataOut;
         string error;
@@ -54,7 +54,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job2_ReadsDataAndMetadataWithNullAndSingleParams()
+    public void ReadsDataAndMetadataWithNullAndSingleParams()
     {
         int recsOut;
         object parameters = DBNull.Value, ownerData = null;
@@ -73,7 +73,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job3_AppliesUpdatesAndReadsThemBack()
+    public void AppliesUpdatesAndReadsThemBack()
     {
         int errorCount, recsOut;
         object parameters = DBNull.Value, ownerData = null;
@@ -86,7 +86,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job4_ExecutesAndSendsDBNullDataAsEmptyString()
+    public void ExecutesAndSendsDBNullDataAsEmptyString()
     {
         object parameters = "p", ownerData = null;
         LoggedIn().AS_Execute("dspNomina", "DELETE", ref parameters, ref ownerData);
@@ -96,7 +96,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job5_GenericSendsDBNullAsEmptyString()
+    public void GenericSendsDBNullAsEmptyString()
     {
         object dataOut;
         Assert.Equal(1, LoggedIn().Generic(DBNull.Value, out dataOut));
@@ -106,13 +106,13 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job6_AsksTheServersDate()
+    public void AsksTheServersDate()
     {
         Assert.InRange(LoggedIn().BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
     }
 
     [Fact]
-    public void Job7And11_RunsSqlInTheSessionsCompany()
+    public void RunsSqlInTheSessionsCompany()
     {
         object dataOut;
         string error;
@@ -124,7 +124,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job8To10_FindsPathsRecordsExitAndGeneratesRmt()
+    public void FindsPathsRecordsExitAndGeneratesRmt()
     {
         object dataOut;
         LoggedIn().BuscarPathProgramaArreglo(new object[] { "nomina", "personal" }, "-p", "A", "ana", out dataOut);
@@ -134,7 +134,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job12_ServerFaultsReachTheClientAsComExceptions()
+    public void ServerFaultsReachTheClientAsComExceptions()
     {
         object data = null, parameters = "", dataOut;
         int count;
@@ -161,7 +161,7 @@ public class KNmPrisarelTests : IDisposable
     }
 
     [Fact]
-    public void Job13And14_ReconnectsAfterALostConnectionAndReleasesIt()
+    public void ReconnectsAfterALostConnectionAndReleasesIt()
     {
         int recsOut;
         object parameters = DBNull.Value, ownerData = null, dataOut;
